@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public class TimeDialogHolder : MonoBehaviour
+{
+	public Image image;
+	public Text timeText;
+	public UnityEvent onVideoClick;
+
+	[HideInInspector]
+	public TuningController.ColorState entity;
+
+	/// <summary>
+	/// Passes the click on to the listeners wired to onVideoClick.
+	/// </summary>
+	public void OnVideoClick()
+	{
+		onVideoClick.Invoke ();
+	}
+}
