@@ -23,12 +23,12 @@ public class Damage : Photon.MonoBehaviour
         
         if (other.tag == "Bullet")
         {
-            Bullet bullet = other.GetComponent<Bullet>();
+            BulletEffect bullet = other.GetComponent<BulletEffect>();
             
             // A player's own bullets never hit their own car.
             if (photonView.owner != bullet.photonView.owner)
             {
-                bullet.EventHit(gameObject);
+                bullet.Hit(gameObject);
             }
         }
         else if (other.tag == "Collectable")

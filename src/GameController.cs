@@ -319,8 +319,6 @@ public class GameController : MonoBehaviour {
 	{
 		//Then we need to find references on scene
 		cameraController = FindObjectOfType<RALNEDEX.GameCameraController>();
-		// This re-fetches the input created by InitMobileInput by searching the scene.
-		mobileInput = FindObjectOfType<VehicleMobileInput> ();
 
 		//We need references in car components, so send config to camera for example.
 		RALNEDEX.VehicleConfig config = currentCar.GetComponent<RALNEDEX.VehicleConfig> ();

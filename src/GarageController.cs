@@ -450,7 +450,7 @@ public class GarageController : MonoBehaviour {
 
     public void OnMenuButtonClick()
     {
-        SceneLoader.LoadScene((int)OGScene.MENU, true, true);
+        SceneLoader.LoadScene((int)OGScene.MAIN_MENU, true, true);
     }
 
     public void OnBackButtonPressed()

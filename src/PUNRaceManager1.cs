@@ -99,7 +99,7 @@ public class PUNRaceManager1 : Photon.PunBehaviour
         if (!LoadLevel())
         {
             Debug.Log("ERROR when loading level");
-            RALNEDEX.SceneLoader.LoadScene((int) RALNEDEX.GameScenes.Menu);
+            RALNEDEX.SceneLoader.LoadScene((int) RALNEDEX.OGScene.MULTIPLAYER);
             return;
         }
         
@@ -174,7 +174,7 @@ public class PUNRaceManager1 : Photon.PunBehaviour
         var vehicleConfig = playerCarGameObject.GetComponent<RALNEDEX.VehicleConfig>();
         cameraController.SetConfig(vehicleConfig);
         cameraController.SetTarget(playerCarGameObject.transform);
-        cameraController.ChangeCameraMode((int)RALNEDEX.GameCameraController.CameraMode.Follow);
+        cameraController.ChangeCameraMode((int)RALNEDEX.GameCameraController.CameraMode.TP_Main);
         mobileInput.target = playerCarGameObject.GetComponent<EVP.VehicleController>();
 
         currentCarCollider = playerCarGameObject.GetComponent<CollidersDetector>();
@@ -293,7 +293,7 @@ public class PUNRaceManager1 : Photon.PunBehaviour
     public void OnPointReached(int index)
     {
         // Points only count while driving forward, and none count after the race has finished.
-        if (mobileInput.TransInput != VehicleMobileInput.Transmission.Forward || state == RaceState.FINISHED)
+        if (mobileInput.TransInput != VehicleMobileInput.Transmission.D || state == RaceState.FINISHED)
         {
             return;
         }
@@ -410,7 +410,7 @@ public class PUNRaceManager1 : Photon.PunBehaviour
     
     public void CloseGame()
     {
-        LoadScene((int) RALNEDEX.GameScenes.Menu);
+        LoadScene((int) RALNEDEX.OGScene.MULTIPLAYER);
     }
     
     #endregion
@@ -424,7 +424,7 @@ public class PUNRaceManager1 : Photon.PunBehaviour
         ChangeRating(looseRatingAmount);
         
         photonView.RPC("StopGameWin", PhotonTargets.Others, false);
-        RALNEDEX.SceneLoader.LoadScene((int) RALNEDEX.GameScenes.Menu);
+        RALNEDEX.SceneLoader.LoadScene((int) RALNEDEX.OGScene.MULTIPLAYER);
     }
 
     [PunRPC]

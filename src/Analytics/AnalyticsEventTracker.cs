@@ -8,10 +8,17 @@ namespace Analytics
     {
         public static void Track(FlurryEvent e, params KeyValuePair<string, string>[] args)
         {
+            Dictionary<string, string> parameters = new Dictionary<string, string>();
+            foreach (KeyValuePair<string, string> arg in args)
+            {
+                parameters[arg.Key] = arg.Value;
+            }
+            Flurry.Instance.LogEvent(e.ToString(), parameters);
         }
 
         public static void Track(FlurryEvent e, bool isTimed)
         {
+            Flurry.Instance.LogEvent(e.ToString(), isTimed);
         }
 
         //for UI stuff

@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Plays the game from its start through the host, with the log captured.
+/// </summary>
+public abstract class Play : IDisposable
+{
+    readonly StringWriter log = new StringWriter();
+    readonly TextWriter console = Console.Out;
+
+    protected Play()
+    {
+        Console.SetOut(log);
+        PlayerPrefs.DeleteAll();
+        Setup();
+        Host.Start();
+    }
+
+    /// <summary>
+    /// Saved progress and settings from before this start.
+    /// </summary>
+    protected virtual void Setup()
+    {
+    }
+
+    public void Dispose()
+    {
+        Console.SetOut(console);
+    }
+
+    protected string Log
+    {
+        get { return log.ToString(); }
+    }
+
+    protected static void Run(params string[] commands)
+    {
+        foreach (string command in commands)
+        {
+            Host.Run(command);
+        }
+    }
+
+    protected static GameObject Find(string path)
+    {
+        return Host.Find(path);
+    }
+
+    protected static T Get<T>(string path)
+    {
+        GameObject go = Host.Find(path);
+        Assert.True(go != null, "no active object at " + path);
+        return go.GetComponent<T>();
+    }
+
+    protected static string Scene
+    {
+        get { return ((RALNEDEX.OGScene)UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex).ToString(); }
+    }
+
+    protected static void ToGarage()
+    {
+        Run("wait 6", "click Canvas/Garage", "wait 0.1");
+    }
+
+    protected static void ToLevel(int index)
+    {
+        ToGarage();
+        Run("click Canvas/Main/Select", "click Canvas/Levels/Content/#" + index, "wait 0.1");
+    }
+}
