@@ -166,7 +166,7 @@ public static class Host
         Vector2 middle = new Vector2(960f, 540f);
         Input.Press(middle);
         Engine.Frame(Engine.FrameTime);
-        float spread = 100f;
+        float spread = 100f + Math.Max(0f, -distance / 2f);
         for (int i = 1; i <= 10; i++)
         {
             Vector2 step = new Vector2(distance / 20f, 0f);

@@ -85,6 +85,8 @@ public static partial class Scenes
         transmission.transmissionSlider.onValueChanged.AddListener(onGear);
         transmission.driveHelpIndicator = Build.Label(hud, "DriveHint", "Shift to D to drive").gameObject;
         transmission.parkingHelpIndicator = Build.Label(hud, "ParkingHint", "Shift to P to park here").gameObject;
+        transmission.driveHelpIndicator.SetActive(false);
+        transmission.parkingHelpIndicator.SetActive(false);
         return transmission;
     }
 
@@ -119,7 +121,7 @@ public static partial class Scenes
         CameraRig();
 
         GameObject raceObject = Build.Root("Race");
-        raceObject.AddComponent<PhotonView>();
+        raceObject.AddComponent<PhotonView>().viewID = 2;
         PUNRaceManager1 race = raceObject.AddComponent<PUNRaceManager1>();
         race.levelContainer = level.transform;
         race.indicatorPrefab = Resources.Load("UI/Indicator");
@@ -159,7 +161,7 @@ public static partial class Scenes
     static void Multiplayer()
     {
         GameObject menuObject = Build.Root("Menu");
-        menuObject.AddComponent<PhotonView>();
+        menuObject.AddComponent<PhotonView>().viewID = 1;
         PUNMenu menu = menuObject.AddComponent<PUNMenu>();
         menu.unknownCarIcon = Build.Art("UnknownCar");
         menu.buttonPrefab = Resources.Load<GameObject>("UI/LobbyButton");
@@ -176,6 +178,7 @@ public static partial class Scenes
         menu.edtNickname = Build.Ui(nickname, "Name").AddComponent<InputField>();
         menu.edtNickname.onValueChanged.AddListener(menu.OnNicknameTextChanged);
         menu.setNicknameButton = Build.Click(nickname, "Set", menu.EnteredNickname);
+        menu.setNicknameButton.interactable = false;
 
         GameObject lobby = Build.Ui(canvas, "Lobby");
         menu.lobbyPanel = lobby.transform;

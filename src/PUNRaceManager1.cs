@@ -553,6 +553,7 @@ public class PUNRaceManager1 : Photon.PunBehaviour
         // Rating never goes below 0. For example, 30 with a delta of -100 becomes 0.
         PlayerInfo.OnlineRating = Mathf.Clamp(PlayerInfo.OnlineRating + delta, 0, float.PositiveInfinity);
         UpdatePlayerProperties();
+        ratingText.enabled = true;
         
         if (delta > 0)
         {

@@ -63,6 +63,20 @@ public abstract class Play : IDisposable
         get { return ((RALNEDEX.OGScene)UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex).ToString(); }
     }
 
+    /// <summary>
+    /// Runs frames until done holds, for work that takes real time (a web request).
+    /// </summary>
+    protected static void WaitFor(Func<bool> done)
+    {
+        System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+        while (!done() && watch.Elapsed.TotalSeconds < 15)
+        {
+            Engine.Frame(Engine.FrameTime);
+            System.Threading.Thread.Sleep(1);
+        }
+        Assert.True(done());
+    }
+
     protected static void ToGarage()
     {
         Run("wait 6", "click Canvas/Garage", "wait 0.1");
