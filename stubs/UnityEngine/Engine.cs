@@ -542,7 +542,6 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
-        public static bool GetMouseButton(int button) { return button == 0 && pressed; }
 
         public static int touchCount
         {
@@ -587,11 +586,6 @@ namespace UnityEngine
         public static void LogFormat(string format, params object[] args)
         {
             Log(string.Format(format, args));
-        }
-
-        public static void LogWarning(object message)
-        {
-            Log("WARNING: " + message);
         }
 
         public static void LogError(object message)
