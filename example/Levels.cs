@@ -168,7 +168,7 @@ public static partial class Scenes
         menu.winrateGradient = new Gradient();
         menu.winrateGradient.SetKeys(
             new GradientColorKey[] { new GradientColorKey(Color.red, 0f), new GradientColorKey(Color.green, 1f) },
-            new GradientAlphaKey[] { new GradientAlphaKey(1f, 0f) });
+            new GradientAlphaKey[0]);
 
         GameObject canvas = Build.Canvas();
         Build.Click(canvas, "Back", menu.OnBackPressed);

@@ -25,8 +25,6 @@ namespace UnityEngine
 
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-
-        public override string ToString() { return string.Format("({0:0.00}, {1:0.00})", x, y); }
     }
 
     public struct Vector3
@@ -313,8 +311,6 @@ namespace UnityEngine
             t = Mathf.Clamp01(t);
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
-
-        public override string ToString() { return string.Format("RGBA({0:0.000}, {1:0.000}, {2:0.000}, {3:0.000})", r, g, b, a); }
     }
 
     public struct Color32
@@ -394,25 +390,17 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>
+    /// Alpha keys are not evaluated here: the colour keys carry their own alpha.
+    /// </summary>
     public struct GradientAlphaKey
     {
-        public float alpha;
-        public float time;
-
-        public GradientAlphaKey(float alpha, float time)
-        {
-            this.alpha = alpha;
-            this.time = time;
-        }
     }
 
     public class Gradient
     {
         GradientColorKey[] colorKeys = new GradientColorKey[0];
 
-        /// <summary>
-        /// Only the colour keys are evaluated; their colours carry their own alpha.
-        /// </summary>
         public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
         {
             this.colorKeys = colorKeys;

@@ -127,11 +127,6 @@ namespace UnityEngine
             return id;
         }
 
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
-        }
-
         static Object Clone(Object original, bool place, Vector3 position, Quaternion rotation)
         {
             Material material = original as Material;
