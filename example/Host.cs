@@ -261,7 +261,7 @@ public static class Host
                 }
                 remote = PhotonServer.NewRemotePlayer(name, PlayerProperties());
                 remoteRoom = PhotonNetwork.room;
-                PhotonServer.RemoteJoin(remote, remoteRoom);
+                PhotonServer.Join(remote, remoteRoom);
                 break;
             case "set":
                 Other().SetCustomProperties(new Hashtable() { { words[2], Value(Other().customProperties[words[2]], words[3]) } });
@@ -287,7 +287,7 @@ public static class Host
                 PhotonServer.Place(Other(), words[2], new Vector3(Number(words[3]), Number(words[4]), Number(words[5])), Quaternion.identity);
                 break;
             case "leave":
-                PhotonServer.RemoteLeave(Other());
+                PhotonServer.Leave(Other());
                 remote = null;
                 break;
             default:
