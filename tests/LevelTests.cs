@@ -5,13 +5,7 @@ using Xunit;
 
 public class LevelTests : Play
 {
-    const string Slider = "slide Canvas/Game/Transmission/Slider ";
     const string Point = "Level/Parking1(Clone)/EndPoint";
-
-    static GameObject Car
-    {
-        get { return Find("Level/Sedan(Clone)"); }
-    }
 
     static GameCameraController Cameras
     {
@@ -24,11 +18,6 @@ public class LevelTests : Play
     static void ParkAhead()
     {
         Run(Slider + "3", "wait 2", Slider + "0", "wait 1");
-    }
-
-    static int Count(string text, string part)
-    {
-        return text.Split(new string[] { part }, System.StringSplitOptions.None).Length - 1;
     }
 
     [Fact]
@@ -120,7 +109,7 @@ public class LevelTests : Play
         ParkAhead();
         ParkAhead();
         Assert.Matches(@"^\d\d\.\d{3}$", Get<Text>("Canvas/Complete/Time").text);
-        Assert.Equal(1, Count(Log, "LEVEL_REACHED"));
+        Assert.Equal(1, Logged("LEVEL_REACHED"));
         Assert.Equal(1, PlayerInfo.LevelReached);
     }
 
@@ -131,11 +120,11 @@ public class LevelTests : Play
         Run(Slider + "3", "wait 8");
         Assert.NotNull(Find("Canvas/Failed"));
         Assert.Equal(VehicleMobileInput.Transmission.P, Get<GameController>("GameController").mobileInput.TransInput);
-        Assert.Equal(1, Count(Log, "LEVEL_FAILED {level=0}"));
+        Assert.Equal(1, Logged("LEVEL_FAILED {level=0}"));
         Assert.DoesNotContain("Ads:", Log);
 
         Run("click Canvas/Failed/Restart", Slider + "3", "wait 8");
-        Assert.Equal(2, Count(Log, "LEVEL_FAILED"));
+        Assert.Equal(2, Logged("LEVEL_FAILED"));
         Assert.Contains("Ads: interstitial at MissionEnd", Log);
         Run("click Canvas/Failed/Exit", "wait 0.1");
         Assert.Equal("GARAGE", Scene);

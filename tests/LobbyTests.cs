@@ -10,16 +10,6 @@ public class LobbyTests : Play
         Run("wait 6", "click Canvas/Multiplayer", "wait 0.1");
     }
 
-    static string Text(string path)
-    {
-        return Get<Text>(path).text;
-    }
-
-    static int Count(string text, string part)
-    {
-        return text.Split(new string[] { part }, System.StringSplitOptions.None).Length - 1;
-    }
-
     [Fact]
     public void ANicknameConnectsToTheLobbyAndIsRemembered()
     {
@@ -120,10 +110,10 @@ public class LobbyTests : Play
     public void JoiningARoomThatIsGoneRefreshesTheList()
     {
         ToLobby();
-        int updates = Count(Log, "Update room list");
+        int updates = Logged("Update room list");
         Get<PUNMenu>("Menu").JoinRoom("gone");
         Run("wait 0.1");
-        Assert.Equal(updates + 1, Count(Log, "Update room list"));
+        Assert.Equal(updates + 1, Logged("Update room list"));
         Assert.NotNull(Find("Canvas/Lobby"));
     }
 

@@ -38,6 +38,14 @@ public abstract class Play : IDisposable
         get { return log.ToString(); }
     }
 
+    /// <summary>
+    /// How many times part stands in the log.
+    /// </summary>
+    protected int Logged(string part)
+    {
+        return Log.Split(new string[] { part }, StringSplitOptions.None).Length - 1;
+    }
+
     protected static void Run(params string[] commands)
     {
         foreach (string command in commands)
@@ -56,6 +64,21 @@ public abstract class Play : IDisposable
         GameObject go = Host.Find(path);
         Assert.True(go != null, "no active object at " + path);
         return go.GetComponent<T>();
+    }
+
+    protected const string Slider = "slide Canvas/Game/Transmission/Slider ";
+
+    /// <summary>
+    /// The player's car in a level or race.
+    /// </summary>
+    protected static GameObject Car
+    {
+        get { return Find("Level/Sedan(Clone)"); }
+    }
+
+    protected static string Text(string path)
+    {
+        return Get<UnityEngine.UI.Text>(path).text;
     }
 
     protected static string Scene

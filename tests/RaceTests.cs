@@ -4,8 +4,6 @@ using Xunit;
 
 public class RaceTests : Play
 {
-    const string Slider = "slide Canvas/Game/Transmission/Slider ";
-
     static void ToRace()
     {
         PlayerInfo.Nickname = "Ann";
@@ -17,16 +15,6 @@ public class RaceTests : Play
     {
         ToRace();
         Run("remote rpc Race ConfirmLoad", "wait 4.2");
-    }
-
-    static GameObject Car
-    {
-        get { return Find("Level/Sedan(Clone)"); }
-    }
-
-    static string Text(string path)
-    {
-        return Get<Text>(path).text;
     }
 
     /// <summary>
