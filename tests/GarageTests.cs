@@ -32,8 +32,8 @@ public class GarageTests : Play
     {
         ToGarage();
         Run("click Canvas/Main/Next", "wait 0.1", "click Canvas/Main/Closed/Buy");
-        Assert.Equal("Reach Level 2 to unlock", Get<Text>("Canvas/Main/Closed/Text").text);
-        Assert.Equal("car_coupe", Get<Text>("Canvas/Main/Closed/Buy/Title").text);
+        Assert.Equal("Reach Level 2 to unlock", Text("Canvas/Main/Closed/Text"));
+        Assert.Equal("car_coupe", Text("Canvas/Main/Closed/Buy/Title"));
         Assert.Null(Find("Canvas/Main/Select"));
         Assert.Contains("no store here, car_coupe was not bought", Log);
         Assert.True(Get<CarLocker>("Coupe(Clone)").Locked);
@@ -45,7 +45,7 @@ public class GarageTests : Play
     {
         ToGarage();
         Run("click Canvas/Main/Select");
-        Assert.Equal("2", Get<Text>("Canvas/Levels/Content/#1/Number").text);
+        Assert.Equal("2", Text("Canvas/Levels/Content/#1/Number"));
         Assert.NotNull(Find("Canvas/Levels/Content/#1/Locked"));
         Assert.Null(Find("Canvas/Levels/Content/#0/Locked"));
         Run("click Canvas/Levels/Content/#1", "wait 0.1");
@@ -77,9 +77,9 @@ public class GarageTests : Play
         PlayerInfo.FirstLaunchDate = DateTime.UtcNow.AddMinutes(-30).Ticks;
         ToGarage();
         Run("click Canvas/Main/Paint", "wait 0.1");
-        Assert.Matches("^0 : (29|30) : [0-5][0-9]$", Get<Text>(Colors + "Color1/Lock/Time").text);
+        Assert.Matches("^0 : (29|30) : [0-5][0-9]$", Text(Colors + "Color1/Lock/Time"));
         Run("click " + Colors + "Color1");
-        Assert.Matches("^0 : (29|30) : [0-5][0-9]$", Get<Text>("Canvas/TimeDialog/Time").text);
+        Assert.Matches("^0 : (29|30) : [0-5][0-9]$", Text("Canvas/TimeDialog/Time"));
         Run("click Canvas/TimeDialog/Watch");
         WaitFor(() => Find("Canvas/NoInternet") != null);
         Assert.True(Get<TuningController>("Sedan(Clone)").colors[1].Locked);

@@ -98,7 +98,7 @@ public class LevelTests : Play
         ParkAhead();
         Assert.NotNull(Find("Canvas/Complete"));
         Assert.Null(Find("Canvas/Game"));
-        Assert.Matches(@"^1 : 0\d\.\d{3}$", Get<Text>("Canvas/Complete/Time").text);
+        Assert.Matches(@"^1 : 0\d\.\d{3}$", Text("Canvas/Complete/Time"));
         Assert.Equal(1, PlayerInfo.LevelReached);
         Assert.Contains("Flurry: event LEVEL_TIME_EVENT (timed)", Log);
         Assert.Contains("Flurry: event LEVEL_COMPLETED {level=0}", Log);
@@ -108,7 +108,7 @@ public class LevelTests : Play
         Run("click Canvas/Complete/Restart");
         ParkAhead();
         ParkAhead();
-        Assert.Matches(@"^\d\d\.\d{3}$", Get<Text>("Canvas/Complete/Time").text);
+        Assert.Matches(@"^\d\d\.\d{3}$", Text("Canvas/Complete/Time"));
         Assert.Equal(1, Logged("LEVEL_REACHED"));
         Assert.Equal(1, PlayerInfo.LevelReached);
     }
