@@ -58,7 +58,7 @@ public static class Host
                 case "tilt": Input.acceleration = new Vector3(Number(words[1]), 0f, 0f); break;
                 case "drag": Drag(Number(words[1]), Number(words[2]), Number(words[3]), Number(words[4])); break;
                 case "pinch": Pinch(Number(words[1])); break;
-                case "show": Console.Write(Show(words.Length > 1 ? words[1] : "Canvas")); break;
+                case "show": Console.Write(Show(words.Length > 1 ? Rest(line, 1) : "Canvas")); break;
                 case "remote": Remote(words); break;
                 default: throw new ArgumentException("unknown command " + words[0]);
             }

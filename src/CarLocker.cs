@@ -10,7 +10,7 @@ public class CarLocker : MonoBehaviour
 
     public bool Locked
     {
-        get { return PlayerInfo.LevelReached < reachLevelCount && PlayerPrefs.GetInt(PrefsTag, 0) == 0; }
+        get { return PlayerInfo.LevelReached < reachLevelCount - 1 && PlayerPrefs.GetInt(PrefsTag, 0) == 0; }
         // Setting it false records the purchase.
         set { PlayerPrefs.SetInt(PrefsTag, value ? 0 : 1); }
     }

@@ -525,6 +525,7 @@ public class GameController : MonoBehaviour {
 			gameLevelContainer.SetActive (false);
 			completeLevelSettings.SetActive (false);
 			failedLevelSettings.SetActive (true);
+			levelFinished = true;
 
 			Analytics.AnalyticsEventTracker.Track(FlurryEvent.LEVEL_TIME_EVENT, true);
 			Analytics.AnalyticsEventTracker.Track(FlurryEvent.LEVEL_FAILED, new KeyValuePair<string, string>("level", CurrentLevelIndex.ToString()) );

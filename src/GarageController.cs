@@ -276,6 +276,8 @@ public class GarageController : MonoBehaviour {
     private void OnCarBought(CarLocker locker, TuningController controller)
     {
         locker.Locked = false;
+        PlayerInfo.CurrentCarIndex = currentCarIndex;
+        PlayerInfo.CurrentCarName = cars[currentCarIndex].name;
         // Any car purchase turns ads off.
         AdsManager.AdsEnabled = false;
 

@@ -52,6 +52,7 @@ public class OrbitCamera : MonoBehaviour
             return;
         }
 
+        transform.DOComplete();
         angles.x = Mathf.Clamp(angles.x - moveVector.y * speed, minVerticalAngle, maxVerticalAngle);
         angles.y += moveVector.x * speed;
         transform.position = OrbitPosition();

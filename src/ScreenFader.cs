@@ -41,10 +41,10 @@ public class ScreenFader : MonoBehaviour
         }
         else
         {
-            image.color = Color32.Lerp(image.color, endColor, fadeSpeed * Time.time);
-            // Loads as soon as alpha reaches 0.01, and disables itself so the load is requested
+            image.color = Color32.Lerp(image.color, startColor, fadeSpeed * Time.time);
+            // Loads once alpha has dropped to 0.01, and disables itself so the load is requested
             // only once.
-            if (image.color.a >= .01f && nextlevelIndex != -1)
+            if (image.color.a <= .01f && nextlevelIndex != -1)
             {
                 SceneLoader.LoadScene(nextlevelIndex, true, true);
                 enabled = false;

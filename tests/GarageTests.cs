@@ -38,6 +38,10 @@ public class GarageTests : Play
         Assert.Contains("no store here, car_coupe was not bought", Log);
         Assert.True(Get<CarLocker>("Coupe(Clone)").Locked);
         Assert.True(AdsManager.AdsEnabled);
+
+        PlayerInfo.LevelReached = 1;
+        Run("click Canvas/Main/Previous", "click Canvas/Main/Next");
+        Assert.NotNull(Find("Canvas/Main/Select"));
     }
 
     [Fact]
@@ -111,10 +115,12 @@ public class GarageTests : Play
         Assert.False(AdsManager.AdsEnabled);
         Assert.Contains("Flurry: event CAR_BOUGHT {name=Coupe}", Log);
         Assert.All(Get<TuningController>("Coupe(Clone)").colors, c => Assert.False(c.Locked));
+        Run("click Canvas/Main/Select", "click Canvas/Levels/Content/#0", "wait 0.1");
+        Assert.NotNull(Find("Level/Coupe(Clone)"));
 
         Host.Start();
         ToGarage();
-        Run("click Canvas/Main/Next");
+        Assert.NotNull(Find("Canvas/Main/Select"));
         Assert.Equal("Coupe", PlayerInfo.CurrentCarName);
     }
 
@@ -132,11 +138,13 @@ public class GarageTests : Play
     public void DraggingOrbitsTheCameraAndTheRotateHintIsNotShownAfterwards()
     {
         ToGarage();
-        Transform camera = Find("GarageCamera").transform;
-        Run("wait 1.1");
-        Vector3 before = camera.position;
+        OrbitCamera orbit = Get<OrbitCamera>("GarageCamera");
+        Transform camera = orbit.transform;
         Run("drag 500 500 200 0");
-        Assert.NotEqual(before, camera.position);
+        Vector3 dragged = camera.position;
+        Run("wait 1.1");
+        Assert.Equal(dragged, camera.position);
+        Assert.NotEqual(Quaternion.Euler(orbit.startAngles.x, orbit.startAngles.y, 0f) * Vector3.back * orbit.distance, camera.position);
         Assert.Equal(6f, Vector3.Distance(camera.position, Vector3.zero), 2);
         Assert.True(PlayerInfo.GarageTutorialViewed);
         Run("wait 3");

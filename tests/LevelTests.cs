@@ -116,16 +116,21 @@ public class LevelTests : Play
     [Fact]
     public void HittingTheWallFailsTheLevelOnceAndAnAdShowsFromTheSecondFailure()
     {
-        ToLevel(0);
+        PlayerInfo.LevelReached = 1;
+        ToLevel(1);
         Run(Slider + "3", "wait 8");
         Assert.NotNull(Find("Canvas/Failed"));
         Assert.Equal(VehicleMobileInput.Transmission.P, Get<GameController>("GameController").mobileInput.TransInput);
-        Assert.Equal(1, Logged("LEVEL_FAILED {level=0}"));
+        Assert.Equal(1, Logged("LEVEL_FAILED {level=1}"));
         Assert.DoesNotContain("Ads:", Log);
 
-        Run("click Canvas/Failed/Restart", Slider + "3", "wait 8");
+        // A crash into the parked car from inside the end point leaves the car in P there.
+        Run("click Canvas/Failed/Restart", Slider + "3", "wait 2", "tilt 1", "wait 2.5");
+        Assert.NotNull(Find("Canvas/Failed"));
+        Assert.DoesNotContain("LEVEL_COMPLETED", Log);
+        Assert.Equal(1, PlayerInfo.LevelReached);
         Assert.Equal(2, Logged("LEVEL_FAILED"));
-        Assert.Contains("Ads: interstitial at MissionEnd", Log);
+        Assert.Equal(1, Logged("Ads: interstitial at MissionEnd"));
         Run("click Canvas/Failed/Exit", "wait 0.1");
         Assert.Equal("GARAGE", Scene);
     }

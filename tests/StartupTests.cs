@@ -10,13 +10,18 @@ public class StartupTests : Play
     {
         Run("wait 4.9");
         Assert.Equal("INIT", Scene);
+        Image splash = Get<Image>("Canvas/Splash");
+        Assert.Equal(1f, splash.color.a);
+        float shown = 1f;
         string scenes = string.Empty;
         for (int i = 0; i < 20 && Scene != "MAIN_MENU"; i++)
         {
+            shown = Scene == "INIT" ? splash.color.a : shown;
             Engine.Frame(Engine.FrameTime);
             scenes += Scene + " ";
         }
         Assert.EndsWith("INIT PRELOADER MAIN_MENU ", scenes);
+        Assert.True(shown <= .01f);
         Assert.Contains("Flurry: session started", Log);
         Assert.Contains("Audio: playing menu_theme", Log);
         Assert.False(PlayerInfo.IsAdmin);
@@ -65,6 +70,8 @@ public class MenuTests : Play
         Assert.NotNull(Find("CameraPaths/Path2"));
         Assert.Null(Find("CameraPaths/Path1"));
         Assert.True(Get<Camera>("Main Camera").transform.position.x > 8f);
+        Run("show Main Camera");
+        Assert.Contains("Main Camera at (", Log);
         Run("wait 4.5");
         Assert.NotNull(Find("CameraPaths/Path1"));
     }
