@@ -209,6 +209,7 @@ public class PUNMenu : PunBehaviour
     {
         // Update list in case of incorrect one
         OnReceivedRoomListUpdate();
+        HidePreloader();
     }
 
     /// <summary>

@@ -255,6 +255,7 @@ public class PUNRaceManager1 : Photon.PunBehaviour
                     
                 if (PhotonNetwork.time >= startTimestamp)
                 {
+                    state = RaceState.STARTING;
                     StartCoroutine(StartRaceAsync());
                 }
                     
@@ -430,6 +431,7 @@ public class PUNRaceManager1 : Photon.PunBehaviour
     [PunRPC]
     private void StopGameFail(bool opponentWin = false)
     {
+        state = RaceState.FINISHED;
         // Transmission is reset to mode 0 before the controls are hidden.
         SetCurrenttransmissionType(0);
         gameContainer.SetActive(false);
@@ -465,6 +467,8 @@ public class PUNRaceManager1 : Photon.PunBehaviour
     [PunRPC]
     private void StopGameWin(bool opponentLoose = false)
     {
+        state = RaceState.FINISHED;
+        HidePreloader();
         SetCurrenttransmissionType(0);
         gameContainer.SetActive(false);
         SetInputEnabled(false);
@@ -514,6 +518,11 @@ public class PUNRaceManager1 : Photon.PunBehaviour
         // "GO!" stays on screen for 1 s before input is enabled.
         countDownText.text = "GO!";
         yield return new WaitForSeconds(1f);
+
+        if (state == RaceState.FINISHED)
+        {
+            yield break;
+        }
 
         raceTime = 0f;
         state = RaceState.RACING;

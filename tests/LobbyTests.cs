@@ -110,10 +110,11 @@ public class LobbyTests : Play
     public void JoiningARoomThatIsGoneRefreshesTheList()
     {
         ToLobby();
+        Run("remote host Bob", "wait 0.1");
         int updates = Logged("Update room list");
-        Get<PUNMenu>("Menu").JoinRoom("gone");
-        Run("wait 0.1");
-        Assert.Equal(updates + 1, Logged("Update room list"));
+        Run("remote leave", "click Canvas/Lobby/Rooms/#0", "wait 0.1");
+        Assert.Equal(updates + 2, Logged("Update room list"));
+        Assert.Null(Find("Canvas/Preloader"));
         Assert.NotNull(Find("Canvas/Lobby"));
     }
 

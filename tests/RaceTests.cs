@@ -75,7 +75,7 @@ public class RaceTests : Play
         Assert.Equal("3 2 1 GO! ", shown);
         Assert.NotNull(Find("Canvas/Game/Transmission"));
         Run("wait 2");
-        Assert.Matches(@"^\d+\.\d\d$", Text("Canvas/Game/Timer"));
+        Assert.Matches(@"^2\.\d\d$", Text("Canvas/Game/Timer"));
         Run("wait 60");
         Assert.Matches(@"^1:\d+\.\d$", Text("Canvas/Game/Timer"));
     }
@@ -115,14 +115,25 @@ public class RaceTests : Play
     }
 
     [Theory]
-    [InlineData("remote rpc Race StopGameFail true", "Canvas/Lose", "You loss 50 RP", 0, 1)]
-    [InlineData("remote rpc Race StopGameWin true", "Canvas/Win", "Earned 50 RP", 1, 0)]
-    [InlineData("remote leave", "Canvas/Win", "Earned 50 RP", 1, 0)]
-    public void TheOpponentFinishingCrashingOrLeavingDecidesTheRace(string command, string panel, string rating, int wins, int losses)
+    [InlineData("wait 4.2", "remote rpc Race StopGameFail true", "Canvas/Lose", "You loss 50 RP", 0, 1)]
+    [InlineData("wait 4.2", "remote rpc Race StopGameWin true", "Canvas/Win", "Earned 50 RP", 1, 0)]
+    [InlineData("wait 3.5", "remote leave", "Canvas/Win", "Earned 50 RP", 1, 0)]
+    [InlineData(null, "remote leave", "Canvas/Win", "Earned 50 RP", 1, 0)]
+    public void TheOpponentFinishingCrashingOrLeavingDecidesTheRaceForGood(string afterLoad, string command, string panel, string rating, int wins, int losses)
     {
         PlayerInfo.OnlineRating = 100f;
-        ToRacing();
+        ToRace();
+        // Without the opponent's load the race is still waiting; 3.5 s after it, "GO!" shows.
+        if (afterLoad != null)
+        {
+            Run("remote rpc Race ConfirmLoad", afterLoad);
+        }
         Run(command, "wait 0.1");
+        // Neither a crash nor the master's countdown changes the result.
+        Car.transform.position = new Vector3(0f, 0f, 34f);
+        Run("wait 5");
+        Assert.Null(Find("Canvas/Game"));
+        Assert.Null(Find("Canvas/Preloader"));
         Assert.NotNull(Find(panel));
         Assert.Equal("+ 50 XP", Text("Canvas/Rewards/XP"));
         Assert.Equal(rating, Text("Canvas/Rewards/Rating"));
