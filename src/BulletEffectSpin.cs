@@ -29,6 +29,8 @@ public class BulletEffectSpin : BulletEffect
             }
             else
             {
+                // Cleared so that physics steps left before the deferred destroy do not finish it again.
+                car = null;
                 PreFinish();
             }
         }

@@ -319,6 +319,10 @@ public class GameController : MonoBehaviour {
 	{
 		//Then we need to find references on scene
 		cameraController = FindObjectOfType<RALNEDEX.GameCameraController>();
+		// This searches the scene for an input only when InitMobileInput made none, because after
+		// NextLevel the search can return the old input that is being destroyed.
+		if (mobileInput == null)
+			mobileInput = FindObjectOfType<VehicleMobileInput> ();
 
 		//We need references in car components, so send config to camera for example.
 		RALNEDEX.VehicleConfig config = currentCar.GetComponent<RALNEDEX.VehicleConfig> ();
@@ -370,7 +374,7 @@ public class GameController : MonoBehaviour {
 
 			Analytics.AnalyticsEventTracker.Track(FlurryEvent.LEVEL_TIME_EVENT, true);
 
-			Analytics.AnalyticsEventTracker.Track(FlurryEvent.LEVEL_COMPLETED, new KeyValuePair<string, string>("level", PlayerInfo.LevelReached.ToString()) );
+			Analytics.AnalyticsEventTracker.Track(FlurryEvent.LEVEL_COMPLETED, new KeyValuePair<string, string>("level", CurrentLevelIndex.ToString()) );
 
 			// Progress only moves forward. Replaying an earlier level, or an admin player, leaves
 			// LevelReached unchanged.

@@ -317,7 +317,7 @@ public class PUNMenu : PunBehaviour
             obj.transform.SetParent(lobbyContent, false);
         }
 
-        emptyRoomsText.SetActive(roomsList.Length == 0);
+        emptyRoomsText.SetActive(!Array.Exists(roomsList, room => room.open));
     }
 
     public void OnChangeNicknameButtonClick()
@@ -331,10 +331,10 @@ public class PUNMenu : PunBehaviour
         print("Create fail");
         HidePreloader();
 
-        // If room exists, append random
+        // If room exists, retry: CreateGame makes a new id from the current ticks
         if ((short)codeMessage[0] == ErrorCode.GameIdAlreadyExists)
         {
-            CreateGame(GenerateRoomName(PhotonNetwork.player.name) + Time.time.ToString());
+            CreateGame(PhotonNetwork.player.name);
         }
 
         base.OnPhotonCreateRoomFailed(codeMessage);
@@ -528,6 +528,7 @@ public class PUNMenu : PunBehaviour
         IsReady = false;
 
         UpdatePlayerProperties();
+        UpdateTrackButtons();
     }
 
     /// <summary>

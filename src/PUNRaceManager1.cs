@@ -444,6 +444,10 @@ public class PUNRaceManager1 : Photon.PunBehaviour
         xpText.enabled = true;
         levelUpText.enabled = true;
 
+        // Counted as a loss whether this client crashed or an opponent finished first. Counted
+        // before ChangeRating, which publishes the counts.
+        PlayerInfo.OnlineLooses += 1;
+
         if (opponentWin)
         {
             EarnXP(opponentWinXPAmount);
@@ -455,9 +459,6 @@ public class PUNRaceManager1 : Photon.PunBehaviour
             ChangeRating(looseRatingAmount);
         }
 
-        // Counted as a loss whether this client crashed or an opponent finished first.
-        PlayerInfo.OnlineLooses += 1;
-        
         if (AdsManager.Instance)
         {
             AdsManager.Instance.ShowAds(Location.MissionEnd, 1f);
@@ -480,6 +481,8 @@ public class PUNRaceManager1 : Photon.PunBehaviour
         xpText.enabled = true;
         levelUpText.enabled = true;
 
+        PlayerInfo.OnlineWins += 1;
+
         if (opponentLoose)
         {
             EarnXP(opponentLooseXPAmount);
@@ -491,8 +494,6 @@ public class PUNRaceManager1 : Photon.PunBehaviour
             ChangeRating(winRatingAmount);
         }
 
-        PlayerInfo.OnlineWins += 1;
-        
         if (AdsManager.Instance)
         {
             AdsManager.Instance.ShowAds(Location.MissionEnd, 1f);

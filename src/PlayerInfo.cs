@@ -48,7 +48,7 @@ public class PlayerInfo
         CurrentCarIndex = 0;
         SelectedControlType = ControlType.ACCELEROMETER;
         QualityLevel = 2;
-        LevelsCount = 0;
+        LevelsCount = -1;
         LevelReached = LEVEL_REACHED_NONE;
         GarageTutorialViewed = false;
         OnlineRating = 0;

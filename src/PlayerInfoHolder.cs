@@ -49,6 +49,10 @@ public class PlayerInfoHolder : MonoBehaviour
         {
             winLooseRate.text = "0.0";
         }
+        if (xpText)
+        {
+            xpText.text = string.Empty;
+        }
         if (readyObject)
         {
             readyObject.SetActive(false);

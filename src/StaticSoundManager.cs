@@ -15,6 +15,7 @@ public class StaticSoundManager : MonoBehaviour
     public bool stopSound;
 
     private int currentSoundIndex;
+    private bool playing;
 
     private static StaticSoundManager instance = null;
     public static StaticSoundManager Instance
@@ -98,8 +99,9 @@ public class StaticSoundManager : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Advances to the next track only after playback stops while a clip is still assigned.
-        if (!Audio.isPlaying && Audio.clip != null)
+        // Advances to the next track only after playback that was started stops by itself while a
+        // clip is still assigned; Pause and Stop hold it.
+        if (playing && !Audio.isPlaying && Audio.clip != null)
         {
             PlayNext();
         }
@@ -109,8 +111,12 @@ public class StaticSoundManager : MonoBehaviour
     {
         if (currentSoundIndex != -1)
         {
-            Audio.clip = musicLoop[currentSoundIndex];
-            Audio.Play();
+            // With an empty list the preassigned clip plays.
+            if (musicLoop.Length > 0)
+            {
+                Audio.clip = musicLoop[currentSoundIndex];
+            }
+            Play();
         }
     }
 
@@ -123,16 +129,19 @@ public class StaticSoundManager : MonoBehaviour
 
     public void Stop()
     {
+        playing = false;
         Audio.Stop();
     }
 
     public void Pause()
     {
+        playing = false;
         Audio.Pause();
     }
 
     public void Play()
     {
+        playing = true;
         Audio.Play();
     }
 }

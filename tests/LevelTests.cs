@@ -195,6 +195,9 @@ public class LevelTests : Play
         Assert.Equal(GameCameraController.CameraMode.FP_Main, Cameras.cameraMode);
         Assert.True(left.enabled);
         Assert.True(left.projectionMatrix[0, 0] < 0f);
+        Cameras.enabled = false;
+        Cameras.enabled = true;
+        Assert.True(left.enabled);
         Run("click Canvas/Game/View");
         Assert.Equal(GameCameraController.CameraMode.TP_Free, Cameras.cameraMode);
         Assert.False(left.enabled);

@@ -115,7 +115,8 @@ public class PartsTests : Play
         Assert.Equal(5, PlayerInfo.LevelsCount);
         PlayerInfo.LevelReached = 3;
         PlayerInfo.Clear();
-        Assert.Equal(0, PlayerInfo.PlayerLevel + PlayerInfo.XP + PlayerInfo.LevelReached + PlayerInfo.LevelsCount);
+        Assert.Equal(0, PlayerInfo.PlayerLevel + PlayerInfo.XP + PlayerInfo.LevelReached);
+        Assert.Equal(2, PlayerInfo.LevelsCount);
         Assert.Equal(2, PlayerInfo.QualityLevel);
     }
 
@@ -128,7 +129,7 @@ public class PartsTests : Play
         Image overlay = Build.Ui(canvas, "Overlay", true, typeof(Image)).GetComponent<Image>();
         overlay.transform.position = new Vector3(0f, 1080f, 0f);
         overlay.rectTransform.rect = new Rect(0f, 0f, 1000f, 1080f);
-        GestureDetector detector = canvas.AddComponent<GestureDetector>();
+        GestureDetector detector = overlay.gameObject.AddComponent<GestureDetector>();
         detector.touchOverlay = overlay;
         canvas.SetActive(true);
         Vector2 moved = Vector2.zero;
@@ -150,8 +151,10 @@ public class PartsTests : Play
         Run("pinch 200");
         Assert.Equal(-200f, zoom, 1);
         moved = Vector2.zero;
-        Run("drag 1500 500 100 0");
+        int swipeCount = swipes.Count;
+        Run("drag 1500 500 -1000 0");
         Assert.Equal(Vector3.zero, (Vector3)moved);
+        Assert.Equal(swipeCount, swipes.Count);
     }
 
     [Fact]

@@ -86,6 +86,9 @@ public class MenuTests : Play
         Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(StaticSoundManager)));
         Assert.Same(music, StaticSoundManager.Instance);
         Assert.True(music.Audio.isPlaying);
+        music.Pause();
+        Run("wait 0.1");
+        Assert.False(music.Audio.isPlaying);
     }
 
     [Fact]
@@ -108,10 +111,12 @@ public class MenuTests : Play
         GameObject replacement = new GameObject("Music");
         replacement.SetActive(false);
         replacement.AddComponent<StaticSoundManager>().destroyInstance = true;
+        replacement.GetComponent<AudioSource>().clip = garageMusic[0];
         replacement.SetActive(true);
         Run("wait 0.1");
         Assert.True(music == null);
         Assert.Same(replacement.GetComponent<StaticSoundManager>(), StaticSoundManager.Instance);
+        Assert.True(StaticSoundManager.Instance.Audio.isPlaying);
     }
 
     [Fact]

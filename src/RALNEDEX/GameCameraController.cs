@@ -150,12 +150,14 @@ namespace RALNEDEX
 
 		void OnEnable()
 		{
-			// Only the third-person state starts enabled, so at most one state reacts to input at
-			// a time.
-			thirdPerson.SetEnabled (true);
+			// Only the current state, or the third-person state before any mode is chosen, starts
+			// enabled, so at most one state reacts to input at a time.
+			thirdPerson.SetEnabled (currentState == null);
 			reverseThirdPerson.SetEnabled (false);
 			freeThirdPerson.SetEnabled (false);
 			firstPerson.SetEnabled (false);
+			if (currentState != null)
+				currentState.SetEnabled (true);
 		}
 
 		void OnDisable()

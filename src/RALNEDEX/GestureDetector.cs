@@ -31,7 +31,7 @@ namespace RALNEDEX
         {
             instance = this;
 
-            canvas = GetComponent<Canvas>();
+            canvas = GetComponentInParent<Canvas>();
             if (canvas == null && touchOverlay != null)
             {
                 Debug.Log("GestureDetector have to be a child of Canvas for access to extended touch functionality.");
@@ -64,7 +64,7 @@ namespace RALNEDEX
                 prevTouchPosition = Input.mousePosition;
             }
 
-            if (Input.GetMouseButtonUp(0))
+            if (Input.GetMouseButtonUp(0) && isPressed)
             {
                 //swipe
                 if (onSwipe != null)

@@ -214,6 +214,15 @@ namespace UnityEngine
         {
             return holder.GetComponentsInChildren<T>();
         }
+
+        /// <summary>
+        /// This object's component, else the nearest parent's.
+        /// </summary>
+        public T GetComponentInParent<T>()
+        {
+            T found = holder.GetComponent<T>();
+            return found != null || transform.parent == null ? found : transform.parent.GetComponentInParent<T>();
+        }
     }
 
     public class Behaviour : Component
