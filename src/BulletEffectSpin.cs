@@ -29,7 +29,8 @@ public class BulletEffectSpin : BulletEffect
             }
             else
             {
-                // Cleared so that physics steps left before the deferred destroy do not finish it again.
+                // Cleared so that the physics steps left before the deferred destroy do not finish
+                // it again.
                 car = null;
                 PreFinish();
             }
