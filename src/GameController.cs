@@ -144,7 +144,7 @@ public class GameController : MonoBehaviour {
 		//Start level loading
 		if (!LoadLevel()) {
 			Debug.Log("ERROR when loading level");
-			RALNEDEX.SceneLoader.LoadScene(2, true, true);
+			RALNEDEX.SceneLoader.LoadScene((int)RALNEDEX.OGScene.GARAGE, true, true);
 			return;
 		}
 
@@ -354,7 +354,7 @@ public class GameController : MonoBehaviour {
 	public void OnExitButtonPressed () {
 		Analytics.AnalyticsEventTracker.Track(FlurryEvent.LEVEL_TIME_EVENT, true);
 
-		RALNEDEX.SceneLoader.LoadScene(2, true, true);
+		RALNEDEX.SceneLoader.LoadScene((int)RALNEDEX.OGScene.GARAGE, true, true);
 	}
 
 	public void OnPointReached(int index)
@@ -485,7 +485,7 @@ public class GameController : MonoBehaviour {
 		//If CurrentLevelIndex + 1 >= levelsCount then we finished last level
 		if (CurrentLevelIndex + 1 >= levelsCount) {
 			Debug.Log ("Do something if game is finished");
-			RALNEDEX.SceneLoader.LoadScene(2, true, true);
+			RALNEDEX.SceneLoader.LoadScene((int)RALNEDEX.OGScene.GARAGE, true, true);
 			return;
 		}
 

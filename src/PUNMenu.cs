@@ -347,7 +347,7 @@ public class PUNMenu : PunBehaviour
 
     public override void OnDisconnectedFromPhoton()
     {
-        LoadLevel(1);
+        LoadLevel((int)OGScene.MAIN_MENU);
     }
 
     public override void OnCreatedRoom()
@@ -621,7 +621,7 @@ public class PUNMenu : PunBehaviour
 
         Debug.LogFormat("Joining race {0} {1}", PhotonNetwork.player.name, PhotonNetwork.player.customProperties[PlayerProperty.TUNING_STATE_PROPERTY]);
 
-        LoadLevel(6);
+        LoadLevel((int)OGScene.MULTIPLAYER_GAME);
     }
 
     #endregion
@@ -643,7 +643,7 @@ public class PUNMenu : PunBehaviour
         // Return from lobby to menu
         else if (lobbyPanel.gameObject.activeSelf)
         {
-            // Disconnecting triggers OnDisconnectedFromPhoton, which loads scene 1.
+            // Disconnecting triggers OnDisconnectedFromPhoton, which loads the main menu.
             PhotonNetwork.Disconnect();
         }
         // Return from nickname to lobby or menu

@@ -63,7 +63,7 @@ namespace RALNEDEX
 
             // Whatever scene is opened here must contain a SceneLoader, whose Start picks up the
             // flag set above.
-            SceneManager.LoadSceneAsync(7);
+            SceneManager.LoadSceneAsync((int)OGScene.PRELOADER);
         }
 
         // Start is called before the first frame update
