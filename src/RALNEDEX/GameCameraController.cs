@@ -21,8 +21,8 @@ namespace RALNEDEX
 		public enum CameraMode
 		{
 			/// <summary>
-			/// The integer values of these members are used directly by ChangeCameraMode(int) and
-			/// ChangeView, so reordering them changes which view each number selects.
+			/// The integer values of these members are used directly by ChangeCameraMode(int), so
+			/// reordering them changes which view a number passed to it selects.
 			/// </summary>
 			FP_Main, //First person main camera
 			TP_Main, //Third person camera
@@ -127,7 +127,7 @@ namespace RALNEDEX
 
 				//Quick return to default view by taping on mirror view
 				if (Input.GetMouseButtonDown(0) && onRequestCameraChange != null) {
-					onRequestCameraChange(0);
+					onRequestCameraChange((int)CameraMode.FP_Main);
 				}
 			}
 
@@ -186,21 +186,21 @@ namespace RALNEDEX
 				{
 					// This cycles through the views: FP_Main goes to TP_Free, TP_Main and TP_Back
 					// go to FP_Main, and TP_Free goes to TP_Main, or to TP_Back while in reverse.
-					ChangeCameraMode (3);
+					ChangeCameraMode ((int)CameraMode.TP_Free);
 					break;
 				}
 			case CameraMode.TP_Main:
 			case CameraMode.TP_Back:
 				{
-					ChangeCameraMode(0);
+					ChangeCameraMode((int)CameraMode.FP_Main);
 					break;
 				}
 			case CameraMode.TP_Free:
 				{
 					if (currentTransmissionType == VehicleMobileInput.Transmission.R)
-						ChangeCameraMode (2);
+						ChangeCameraMode ((int)CameraMode.TP_Back);
 					else
-						ChangeCameraMode (1);
+						ChangeCameraMode ((int)CameraMode.TP_Main);
 					break;
 				}
 			}
@@ -269,10 +269,10 @@ namespace RALNEDEX
 			// it back. First-person and free views stay as they are.
 			if (type == VehicleMobileInput.Transmission.R) {
 				if (cameraMode == CameraMode.TP_Main)
-					ChangeCameraMode (2);
+					ChangeCameraMode ((int)CameraMode.TP_Back);
 			} else {
 				if (cameraMode == CameraMode.TP_Back)
-					ChangeCameraMode (1);
+					ChangeCameraMode ((int)CameraMode.TP_Main);
 			}
 		}
 
