@@ -360,7 +360,7 @@ public class GameController : MonoBehaviour {
 	public void OnPointReached(int index)
 	{
 		//If we not stoped right now we will not count reaching level end
-		if ((int)mobileInput.TransInput != 0 || levelFinished)
+		if (mobileInput.TransInput != VehicleMobileInput.Transmission.P || levelFinished)
 			return;
 
 		if (levelController.CurrentStageIndex < levelController.TotalStages) {

@@ -604,13 +604,13 @@ public class PUNRaceManager1 : Photon.PunBehaviour
         var player = PhotonNetwork.player;
         Hashtable props = new Hashtable()
         {
-            {"rating", PlayerInfo.OnlineRating},
-            {"wins", PlayerInfo.OnlineWins},
-            {"looses", PlayerInfo.OnlineLooses},
-            {"car_index", PlayerInfo.CurrentCarIndex},
-            {"car_color", 0},
-            {"player_level", PlayerInfo.PlayerLevel},
-            {"ready", false},
+            {PlayerProperty.RATING_PROPERTY, PlayerInfo.OnlineRating},
+            {PlayerProperty.WINS_PROPERTY, PlayerInfo.OnlineWins},
+            {PlayerProperty.LOOSES_PROPERTY, PlayerInfo.OnlineLooses},
+            {PlayerProperty.CAR_PROPERTY, PlayerInfo.CurrentCarIndex},
+            {PlayerProperty.CAR_COLOR_PROPERTY, 0},
+            {PlayerProperty.PLAYER_LEVEL_PROPERTY, PlayerInfo.PlayerLevel},
+            {PlayerProperty.PLAYER_READY_PROPERTY, false},
         };
         // car_color is always published as 0.
         player.SetCustomProperties(props);

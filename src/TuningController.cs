@@ -267,7 +267,7 @@ public class TuningController : MonoBehaviour
                 // Split always yields at least one element, so this guard never returns; bad input
                 // reaches the catch and leaves Color unchanged.
                 Queue<string> queue = new Queue<string>(input.Split('|'));
-                if (queue.Count < 1)
+                if (queue.Count < SERIALIZED_TUNING_PARAMETERS)
                 {
                     return;
                 }
