@@ -39,7 +39,7 @@ public class GameController : MonoBehaviour {
 				
 				transmissionIndicators [index].color = selectedColor;
 
-				transmissionSlider.value = (float)index;
+				transmissionSlider.value = index;
 			}
 		}
 	}

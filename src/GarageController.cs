@@ -201,7 +201,6 @@ public class GarageController : MonoBehaviour {
         if (currentCar != null)
         {
             print("GARAGE CONTROLLER REMOVE FALSE. OPEN FIRST LEVEL IF NO LEVELS REACHED");
-            int levelReached = PlayerInfo.LevelReached;
 
             selectLevelConfig.SetEnabled(true);
             orbitCameraController.enabled = false;
@@ -528,8 +527,7 @@ public class GarageController : MonoBehaviour {
 
     IEnumerator UpdateColorPanel(float updateTime)
     {
-        bool flag = true;
-        while(flag)
+        while (true)
         {
             UpdateColorPanel();
             yield return new WaitForSeconds(updateTime);

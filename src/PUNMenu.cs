@@ -484,7 +484,7 @@ public class PUNMenu : PunBehaviour
 
         // 3 wins and 1 loss give 75.00% and gradient point 0.75. With no games the rate is 0
         // rather than a division by zero.
-        float winLooseRate = wins + looses > 0 ? (float)wins / ((float)(wins + looses)) * 100.0f : 0;
+        float winLooseRate = wins + looses > 0 ? (float)wins / (wins + looses) * 100.0f : 0;
         holder.winLooseRate.text = string.Format("{0:0.00}%", winLooseRate);
         holder.winLooseRate.color = winrateGradient.Evaluate(winLooseRate / 100.0f);
 

@@ -49,7 +49,6 @@ public class PhotonPlayerHolder
 
     public PhotonPlayerHolder Save()
     {
-        PhotonPlayer player = Player;
         ExitGames.Client.Photon.Hashtable data = new ExitGames.Client.Photon.Hashtable();
         {
             // Add chosen car
@@ -59,7 +58,7 @@ public class PhotonPlayerHolder
             data.Add(CAR_COLOR_PROPERTY, carColorIndex);
         }
         // Sends both fields. A field that was never set goes out as 0.
-        player.SetCustomProperties(data);
+        Player.SetCustomProperties(data);
 
         return this;
     }

@@ -46,7 +46,6 @@ public class PhotonRoomHolder
 
     public PhotonRoomHolder Save()
     {
-        Room room = PhotonRoom;
         ExitGames.Client.Photon.Hashtable data = new ExitGames.Client.Photon.Hashtable();
         {
             data.Add(ROOM_TYPE_PROPERTY, (int)type);
@@ -54,7 +53,7 @@ public class PhotonRoomHolder
             data.Add(MAP_PROPERTY, map);
         }
         // Sends both fields. An unset map goes out as 0.
-        room.SetCustomProperties(data);
+        PhotonRoom.SetCustomProperties(data);
 
         return this;
     }

@@ -251,13 +251,9 @@ public class TuningController : MonoBehaviour
 
         public string Serialize()
         {
-            string result = String.Empty;
-
             List<string> parts = new List<string>();
             parts.Add(Color.ToString());
-            result = String.Join("|", parts.ToArray());
-
-            return result;
+            return String.Join("|", parts.ToArray());
         }
 
         public void Deserialize(string input)

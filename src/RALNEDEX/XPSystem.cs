@@ -21,7 +21,7 @@ namespace RALNEDEX
 				return FIRST_LEVEL_XP_AMOUNT;
 			
 			int fromXp = XPToLevel(levelNumber - 1);
-			return Mathf.FloorToInt((float)fromXp * 1.2f + 800f);
+			return Mathf.FloorToInt(fromXp * 1.2f + 800f);
 		}
 	}
 }
