@@ -270,44 +270,44 @@ public class GameController : MonoBehaviour {
 	/// <returns><c>true</c> if input was initialized, <c>false</c> otherwise.</returns>
 	bool InitMobileInput()
 	{
-		// An unknown control type leaves tmp null and no input is created.
-		Object tmp = null;
+		// An unknown control type leaves inputPrefab null and no input is created.
+		Object inputPrefab = null;
 		switch (PlayerInfo.SelectedControlType)
 		{
 			case PlayerInfo.ControlType.ACCELEROMETER:
 			{
-				tmp = accelerometerPrefab;
+				inputPrefab = accelerometerPrefab;
 				break;
 			}
 			case PlayerInfo.ControlType.ARROWS_LEFT:
 			{
-				tmp = arrowsLeftPrefab;
+				inputPrefab = arrowsLeftPrefab;
 				break;
 			}
 			case PlayerInfo.ControlType.ARROWS_RIGHT:
 			{
-				tmp = arrowsRightPrefab;
+				inputPrefab = arrowsRightPrefab;
 				break;
 			}
 			case PlayerInfo.ControlType.VISUAL_WHEEL_RIGHT:
 				{
-					tmp = visualWheelRightPrefab;
+					inputPrefab = visualWheelRightPrefab;
 					break;
 				}
 			case PlayerInfo.ControlType.VISUAL_WHEEL_LEFT:
 				{
-					tmp = visualWheelLeftPrefab;
+					inputPrefab = visualWheelLeftPrefab;
 					break;
 				}
 		}
 
-		if (tmp == null)
+		if (inputPrefab == null)
 			return false;
 
-		GameObject eventSystem = GameObject.Instantiate (tmp) as GameObject;
-        eventSystem.transform.SetParent(container.transform, false);
+		GameObject inputObject = GameObject.Instantiate (inputPrefab) as GameObject;
+        inputObject.transform.SetParent(container.transform, false);
 
-		mobileInput = eventSystem.GetComponent<VehicleMobileInput> ();
+		mobileInput = inputObject.GetComponent<VehicleMobileInput> ();
 
 		return true;
 	}

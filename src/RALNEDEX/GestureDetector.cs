@@ -42,16 +42,16 @@ namespace RALNEDEX
         {
             if (touchOverlay != null && canvas != null)
             {
-                Vector3 canvasPosition = touchOverlay.gameObject.transform.position;
+                Vector3 overlayPosition = touchOverlay.gameObject.transform.position;
                 Rect overlayRect = touchOverlay.rectTransform.rect;
 
                 Vector3 mousePos = Input.mousePosition;
                 // The overlay's transform position is treated as its top-left corner in screen
                 // pixels; presses outside its scaled rect are dropped and cancel the gesture.
-                if (mousePos.x < canvasPosition.x ||
-                    mousePos.x > canvasPosition.x + overlayRect.width * canvas.scaleFactor ||
-                    mousePos.y > canvasPosition.y || 
-                    mousePos.y < canvasPosition.y - overlayRect.height * canvas.scaleFactor)
+                if (mousePos.x < overlayPosition.x ||
+                    mousePos.x > overlayPosition.x + overlayRect.width * canvas.scaleFactor ||
+                    mousePos.y > overlayPosition.y || 
+                    mousePos.y < overlayPosition.y - overlayRect.height * canvas.scaleFactor)
                 {
                     isPressed = false;
                     return;
@@ -85,14 +85,14 @@ namespace RALNEDEX
                 Touch t2 = Input.GetTouch(1);
 
                 // Positions a frame earlier, to compare finger spread then and now.
-                Vector2 tz1 = t1.position - t1.deltaPosition;
-                Vector2 tz2 = t2.position - t2.deltaPosition;
+                Vector2 prevPosition1 = t1.position - t1.deltaPosition;
+                Vector2 prevPosition2 = t2.position - t2.deltaPosition;
 
-                float mPrevMagnitude = (tz1 - tz2).magnitude;
-                float mMagnitude = (t1.position - t2.position).magnitude;
+                float prevMagnitude = (prevPosition1 - prevPosition2).magnitude;
+                float magnitude = (t1.position - t2.position).magnitude;
 
                 // zoom
-                float zoomDelta = mPrevMagnitude - mMagnitude;
+                float zoomDelta = prevMagnitude - magnitude;
                 onZoom(zoomDelta);
             }
             else
