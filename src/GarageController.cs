@@ -467,7 +467,7 @@ public class GarageController : MonoBehaviour {
         if (level)
         {
             SceneTransaction.Instance.Put("level", index);
-            SceneTransaction.Instance.Put("location_time", level.time);
+            SceneTransaction.Instance.Put(DayNightController.LOCATION_TIME_TAG, level.time);
             SceneLoader.LoadScene((int)level.levelScene, true, true);
         }
         else
